@@ -1,0 +1,8 @@
+using System.Windows;
+
+namespace MyMusicTutor
+{
+    public partial class App : Application
+    {
+    }
+}

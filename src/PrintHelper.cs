@@ -1,0 +1,63 @@
+namespace MyMusicTutor
+{
+  using System;
+  using System.IO;
+  using System.IO.Packaging;
+  using System.Printing;
+  using System.Windows;
+  using System.Windows.Documents;
+  using System.Windows.Xps;
+  using System.Windows.Xps.Packaging;
+  using IXVOTRAWpfControlLibrary;
+
+  public static class PrintHelper
+  {
+    public static void PrintPreview(Window owner, IDocumentPaginatorSource doc)
+    {
+      if (doc == null)
+        return;
+
+      MemoryStream strmPrintPreview = null;
+
+      try
+      {
+        strmPrintPreview = new MemoryStream();
+        Uri uriData = new Uri("memorystream://data.xps");
+
+        using (Package packagePrintPreview = Package.Open(strmPrintPreview, FileMode.Create, FileAccess.ReadWrite))
+        {
+          strmPrintPreview = null;
+          PackageStore.AddPackage(uriData, packagePrintPreview);
+
+          FixedDocumentSequence xpsFixedDocument = null;
+
+          using (XpsDocument xpsDocument = new XpsDocument(packagePrintPreview,
+                                                           System.IO.Packaging.CompressionOption.Maximum,
+                                                           "memorystream://data.xps"))
+          {
+            XpsDocumentWriter xpsWriter = XpsDocument.CreateXpsDocumentWriter(xpsDocument);
+            PrintTicket printTicket = new PrintTicket{ PageMediaSize = A4PaperSize };
+            xpsWriter.Write(doc.DocumentPaginator, printTicket);
+            xpsFixedDocument = xpsDocument.GetFixedDocumentSequence();
+          }
+
+          if (xpsFixedDocument != null)
+          {
+            Window winPrintPreview = new PrintPreviewWindow(xpsFixedDocument);
+            winPrintPreview.Owner = owner;
+            winPrintPreview.ShowDialog();
+          }
+
+          PackageStore.RemovePackage(uriData);
+        }
+      }
+      finally
+      {
+        if (strmPrintPreview != null)
+          strmPrintPreview.Dispose();
+      }
+    }
+
+    private static readonly System.Printing.PageMediaSize A4PaperSize = new System.Printing.PageMediaSize(816, 1248);
+  }
+}
