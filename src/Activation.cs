@@ -4,7 +4,7 @@ namespace MyMusicTutor
   using System.IO;
   using System.Security.Cryptography;
   using System.Text;
-  using IxvotraWpf;
+  using MpcWpf;
   using Microsoft.Win32;
   using System.Globalization;
 
@@ -220,7 +220,7 @@ namespace MyMusicTutor
       if (strLockedFlag != "false")
       {
         strMessage = "A valid 'Activation Code' has not been entered.\r\n\r\nThe trial period has expired.";
-        IxvotraWpf.IxvotraMessageBox.ShowDialog(strMessage, "Invalid Activation", "", "", false, MessageType.Error);
+        MpcWpf.MpcMessageBox.ShowDialog(strMessage, "Invalid Activation", "", "", false, MessageType.Error);
 
         return true;
       }
@@ -234,7 +234,7 @@ namespace MyMusicTutor
           strMessage = "A valid 'Activation Code' has not been entered.\r\n\r\n1 day left in the trial period.";
         }
 
-        IxvotraWpf.IxvotraMessageBox.ShowDialog(strMessage, "Invalid Activation", "", "", false, MessageType.Error);
+        MpcWpf.MpcMessageBox.ShowDialog(strMessage, "Invalid Activation", "", "", false, MessageType.Error);
         return false;
       }
 
@@ -248,7 +248,7 @@ namespace MyMusicTutor
         }
 
         strMessage = "A valid 'Activation Code' has not been entered.\r\n\r\nThe trial period has expired.";
-        IxvotraWpf.IxvotraMessageBox.ShowDialog(strMessage, "Invalid Activation", "", "", false, MessageType.Error);
+        MpcWpf.MpcMessageBox.ShowDialog(strMessage, "Invalid Activation", "", "", false, MessageType.Error);
 
         return true;
       }

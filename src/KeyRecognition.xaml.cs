@@ -11,6 +11,7 @@ using System.Windows.Media;
 using System.Windows.Media.Animation;
 using System.Windows.Shapes;
 using MPCWpfControlLibrary;
+using PieChart = MPCWpfControlLibrary.PieChart;
 
 namespace MyMusicTutor
 {
@@ -107,7 +108,7 @@ namespace MyMusicTutor
         {
             // Only the Normal quiz counts down. The other type's large starting count is left
             // alone.
-            if (MusicTutorMainScreen.SelectedQuizType == QuizType.Normal)
+            if (MusicTutorMainScreen.SelectedQuizType == QuizType.Numbered)
             {
                 MusicTutorMainScreen.NotesOrKeysRemaining--;
             }
@@ -1384,7 +1385,7 @@ namespace MyMusicTutor
             // HighlightFinished is a static event on Key, so every finished key highlight reaches
             // this handler. The recognition-type check stops other screens' highlights from
             // advancing this quiz.
-            if (MusicTutorMainScreen == null || MusicTutorMainScreen.SelectedRecognitionType != RecognitionType.Keys)
+            if (MusicTutorMainScreen == null || MusicTutorMainScreen.SelectedRecognitionType != RecognitionType.KeyRecognition)
             {
                 return;
             }
@@ -1450,7 +1451,7 @@ namespace MyMusicTutor
         {
             // The main screen raises these events for every recognition screen, so each handler
             // acts only when Keys recognition is selected.
-            if (MusicTutorMainScreen == null || MusicTutorMainScreen.SelectedRecognitionType != RecognitionType.Keys)
+            if (MusicTutorMainScreen == null || MusicTutorMainScreen.SelectedRecognitionType != RecognitionType.KeyRecognition)
             {
                 return;
             }
@@ -1508,7 +1509,7 @@ namespace MyMusicTutor
 
         private void MainScreen_PreviousHelpButtonClicked(object sender, EventArgs e)
         {
-            if (MusicTutorMainScreen == null || MusicTutorMainScreen.SelectedRecognitionType != RecognitionType.Keys)
+            if (MusicTutorMainScreen == null || MusicTutorMainScreen.SelectedRecognitionType != RecognitionType.KeyRecognition)
             {
                 return;
             }
@@ -1563,7 +1564,7 @@ namespace MyMusicTutor
 
         private void MainScreen_PrinterButtonClicked(object sender, EventArgs e)
         {
-            if (MusicTutorMainScreen == null || MusicTutorMainScreen.SelectedRecognitionType != RecognitionType.Keys)
+            if (MusicTutorMainScreen == null || MusicTutorMainScreen.SelectedRecognitionType != RecognitionType.KeyRecognition)
             {
                 return;
             }
@@ -1720,7 +1721,7 @@ namespace MyMusicTutor
 
         private void MainScreen_QuizStarted(object sender, EventArgs e)
         {
-            if (MusicTutorMainScreen == null || MusicTutorMainScreen.SelectedRecognitionType != RecognitionType.Keys)
+            if (MusicTutorMainScreen == null || MusicTutorMainScreen.SelectedRecognitionType != RecognitionType.KeyRecognition)
             {
                 return;
             }
@@ -1738,7 +1739,7 @@ namespace MyMusicTutor
 
             // Other quiz types start at 30000. DecrementKeysRemaining never lowers that, so they
             // run until stopped.
-            MusicTutorMainScreen.NotesOrKeysRemaining = MusicTutorMainScreen.SelectedQuizType == QuizType.Normal ?
+            MusicTutorMainScreen.NotesOrKeysRemaining = MusicTutorMainScreen.SelectedQuizType == QuizType.Numbered ?
                                                             MusicTutorMainScreen.SelectedQuizLength : 30000;
             MusicTutorMainScreen.labelNumRemaining.Visibility = Visibility.Visible;
             MusicTutorMainScreen.labelNumRemaining2.Visibility = Visibility.Visible;
@@ -1752,7 +1753,7 @@ namespace MyMusicTutor
 
         private void MainScreen_QuizStopped(object sender, EventArgs e)
         {
-            if (MusicTutorMainScreen == null || MusicTutorMainScreen.SelectedRecognitionType != RecognitionType.Keys)
+            if (MusicTutorMainScreen == null || MusicTutorMainScreen.SelectedRecognitionType != RecognitionType.KeyRecognition)
             {
                 return;
             }
@@ -1768,7 +1769,7 @@ namespace MyMusicTutor
 
         private void MainScreen_TutoringStarted(object sender, EventArgs e)
         {
-            if (MusicTutorMainScreen == null || MusicTutorMainScreen.SelectedRecognitionType != RecognitionType.Keys)
+            if (MusicTutorMainScreen == null || MusicTutorMainScreen.SelectedRecognitionType != RecognitionType.KeyRecognition)
             {
                 return;
             }
@@ -1784,7 +1785,7 @@ namespace MyMusicTutor
 
         private void MainScreen_TutoringStopped(object sender, EventArgs e)
         {
-            if (MusicTutorMainScreen == null || MusicTutorMainScreen.SelectedRecognitionType != RecognitionType.Keys)
+            if (MusicTutorMainScreen == null || MusicTutorMainScreen.SelectedRecognitionType != RecognitionType.KeyRecognition)
             {
                 return;
             }

@@ -1131,7 +1131,7 @@ namespace MyMusicTutor
         }
         private void MyMainScreen_KeyUp(object sender, KeyEventArgs e)
         {
-            if (e.Key == Key.F1)
+            if (e.Key == System.Windows.Input.Key.F1)
             {
                 // The help topic file is named after the enum value, for example
                 // "KeyRecognition.htm".

@@ -334,7 +334,7 @@ namespace MyMusicTutor
 
 		private void DecrementNotesRemaining()
 		{
-			if (MusicTutorMainScreen.SelectedQuizType == QuizType.Normal) {
+			if (MusicTutorMainScreen.SelectedQuizType == QuizType.Numbered) {
 				MusicTutorMainScreen.NotesOrKeysRemaining--;
 			}
 		}
@@ -513,7 +513,7 @@ namespace MyMusicTutor
 			// In Order mode the notes are walked left to right, treble first and then bass, in the
 			// order they were added. When the walk passes the end, a new screen is drawn, and
 			// DisplayNotes calls back in with the index reset to -1.
-			if (MusicTutorMainScreen.NotesOrderType == NotesOrderType.Order) {
+			if (MusicTutorMainScreen.NotesOrderType == OrderType.Sequentially) {
 				_currentHighlightedNoteIndex++;
 				if (_currentHighlightedNoteIndex < _selectedNoteIndexes.Count) {
 					_currentHighlightNoteControl = (UserControl) canvasControl.Children[_selectedNoteIndexes[_currentHighlightedNoteIndex]];
@@ -1298,7 +1298,7 @@ namespace MyMusicTutor
 			foreach (Label selectionLabel in _noteSelectionLabels) {
 				selectionLabel.Visibility = Visibility.Visible;
 			}
-			if (MusicTutorMainScreen.SelectedQuizType == QuizType.Normal) {
+			if (MusicTutorMainScreen.SelectedQuizType == QuizType.Numbered) {
 				MusicTutorMainScreen.NotesOrKeysRemaining = MusicTutorMainScreen.SelectedQuizLength;
 			} else {
 				MusicTutorMainScreen.NotesOrKeysRemaining = 30000;

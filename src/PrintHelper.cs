@@ -8,7 +8,7 @@ namespace MyMusicTutor
   using System.Windows.Documents;
   using System.Windows.Xps;
   using System.Windows.Xps.Packaging;
-  using IXVOTRAWpfControlLibrary;
+  using MPCWpfControlLibrary;
 
   public static class PrintHelper
   {

@@ -1,5 +1,5 @@
-using IXVOTRAWpfControlLibrary.PieChart;
-using IXVOTRAWpfControlLibrary.PieChart.MyMusicTutor;
+using MPCWpfControlLibrary.PieChart;
+using MPCWpfControlLibrary.PieChart.MyMusicTutor;
 
 using System;
 using System.Collections;
@@ -530,7 +530,7 @@ namespace MyMusicTutor
         /// </summary>
         private void DecrementNotesRemaining()
             {
-            if (MusicTutorMainScreen.SelectedQuizType == QuizType.Notes)
+            if (MusicTutorMainScreen.SelectedQuizType == QuizType.Numbered)
                 MusicTutorMainScreen.NotesOrKeysRemaining--;
             }
 
@@ -714,7 +714,7 @@ namespace MyMusicTutor
         /// </summary>
         private void HighlightNote()
             {
-            if (MusicTutorMainScreen.NotesOrderType == NoteOrderType.Sequentially)
+            if (MusicTutorMainScreen.NotesOrderType == OrderType.Sequentially)
                 {
                 // Sequential order follows _selectedNoteIndexes: all treble columns left to right,
                 // then all bass columns.
@@ -1785,7 +1785,7 @@ namespace MyMusicTutor
 
             UnhighlightKey();
             MusicTutorMainScreen.Quizzing = true;
-            if ( MusicTutorMainScreen.SelectedQuizType == QuizType.Notes )
+            if ( MusicTutorMainScreen.SelectedQuizType == QuizType.Numbered )
                 {
                 MusicTutorMainScreen.NotesOrKeysRemaining = MusicTutorMainScreen.SelectedQuizLength;
                 }

@@ -1,0 +1,8 @@
+namespace MyMusicTutor
+{
+  public enum QuizResult
+  {
+    Correct,
+    Incorrect
+  }
+}

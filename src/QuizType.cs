@@ -1,0 +1,8 @@
+namespace MyMusicTutor
+{
+  public enum QuizType
+  {
+    Numbered,
+    Timed
+  }
+}

@@ -1,0 +1,9 @@
+namespace MyMusicTutor
+{
+  public enum RecognitionType
+  {
+    KeyRecognition,
+    NoteRecognition,
+    ReadingAndPlaying
+  }
+}
