@@ -556,7 +556,7 @@ namespace MyMusicTutor
 
             // create white keys
             _allWhiteKeys.Add(-2, new Key("A", "A0", A0_Top, A0_Top, A0_Reflection, PianoCanvas));
-            _allWhiteKeys.Add(-1, new Key("B", "B0", B0_Top, B0_Top, B0_Reflection, PianoCanvas));
+            _allWhiteKeys.Add(-1, new Key("B", "B0", B0_Bottom, B0_Top, B0_Reflection, PianoCanvas));
             _allWhiteKeys.Add(0, new Key("C", "C1", C1_Bottom, C1_Top, C1_Reflection, PianoCanvas));
             _allWhiteKeys.Add(1, new Key("D", "D1", D1_Bottom, D1_Top, D1_Reflection, PianoCanvas));
             _allWhiteKeys.Add(2, new Key("E", "E1", E1_Bottom, E1_Top, E1_Reflection, PianoCanvas));
@@ -1426,6 +1426,13 @@ namespace MyMusicTutor
                 UnhighlightAllKeys();
             }
 
+            // A highlighted black key's path is off the piano, and a Key built from it then would
+            // not find its place, so the prompted key is unhighlighted before the reload.
+            if (MusicTutorMainScreen.Quizzing && _currentHighlightedKey != null)
+            {
+                _currentHighlightedKey.Unhighlight();
+            }
+
             // The labels go back to their default letters before the new signature is highlighted.
             // HighlightAllKeysInKeySignature finds white keys to rename by their default text.
             ResetAllKeyLabels();
@@ -1444,6 +1451,10 @@ namespace MyMusicTutor
                 // _keys now holds new Key objects.
                 UnhighlightKey();
                 DisplayKey();
+            }
+            else if (MusicTutorMainScreen.Quizzing && _currentHighlightedKey != null)
+            {
+                HighlightKey();
             }
         }
 

@@ -1227,7 +1227,6 @@ namespace MyMusicTutor
             {
                 return;
             }
-            Tutoring = true;
             HideChartsAndPrintButton();
             HideOrShowAllKeySignatureButtons(Visibility.Hidden);
             HideOrShowHelpNavigationButtons(Visibility.Visible);
@@ -1247,6 +1246,9 @@ namespace MyMusicTutor
             {
                 TutoringStarted(this, null);
             }
+            // Set after TutoringStarted, whose handlers turn the signature display off through
+            // links that do nothing while tutoring.
+            Tutoring = true;
         }
         /// <summary>
         /// Skipped while tutoring, quizzing or showing results, because the hover text would
