@@ -1399,6 +1399,15 @@ namespace MyMusicTutor
             _currentHighlightedNote.Highlight(Colors.Red, true);
             }
 
+        /// <summary>
+        /// Highlights the piano key that each loaded staff note plays in the current signature.
+        /// </summary>
+        private void HighlightAllKeysInKeySignature()
+            {
+            foreach (Note note in _notes.Values)
+                _allKeys[note.GetCorrespondingPianoKeyNameWithSharpOrFlat(_keySig)].Highlight(Colors.DarkBlue, false);
+            }
+
         private void UnhighlightAllKeys()
             {
             foreach (Key key in _allKeys.Values)
@@ -1540,6 +1549,7 @@ namespace MyMusicTutor
                 }
             else
                 {
+                HighlightAllKeysInKeySignature();
                 labelDisplayKeysInSignature.Content = "Hide Keys In Signature";
                 _keysInSignatureDisplayed = true;
                 }
@@ -1556,17 +1566,17 @@ namespace MyMusicTutor
 
             DisplayKeySignatureSymbols();
 
-            // When this screen's recognition type is selected, the handler stops after showing the
-            // accidentals. The key reload and the second display below run only for other types.
-            if (MusicTutorMainScreen.SelectedRecognitionType == RecognitionType.ReadingAndPlaying)
-                return;
-
+            // The keys shown for the old signature are let go whichever screen is selected, and
+            // those of the new one are shown when the display is on.
             if (_keysInSignatureDisplayed)
                 UnhighlightAllKeys();
             
             LoadKeySignatureKeys(MusicTutorMainScreen.SelectedKeySignature);
 
             DisplayKeySignatureSymbols();
+
+            if (_keysInSignatureDisplayed)
+                HighlightAllKeysInKeySignature();
             }
 
         private void MainScreen_NextHelpButtonClicked(object sender, EventArgs e)
@@ -1948,6 +1958,8 @@ namespace MyMusicTutor
             VisualTreeHelper.HitTest(this, null, MyHitTestResult, parameters);
 
             Key tempHighlightedKey = _currentHighlightedKey;
+            // Let go of the previous key, so that no key under the pointer means no current key.
+            _currentHighlightedKey = null;
             // WPF reports hits from the topmost element down, and the loop stops at the first
             // match. A black key drawn over a white key therefore wins.
             foreach ( object o in _hitResultsList )
