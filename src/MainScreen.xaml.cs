@@ -757,13 +757,20 @@ namespace MyMusicTutor
         private void MainScreen_Loaded(object sender, RoutedEventArgs e)
         {
             // The window stays hidden while activation is checked. If activation fails, the window
-            // closes before any setup below runs.
+            // closes before any setup below runs, and without saving the settings it never read.
             Visibility = Visibility.Hidden;
             if (ActivationOk() == false)
             {
+                Closing -= MainScreen_Closing;
                 Close();
                 return;
             }
+            // The child quiz controls get their back-reference before settings are read, since
+            // reading settings can fire handlers that call into them, and before the window is
+            // shown again, so that the visible quiz screen's IsVisibleChanged handler sets it up.
+            NoteRecognition.MusicTutorMainScreen = this;
+            KeyRecognition.MusicTutorMainScreen = this;
+            ReadingAndPlaying.MusicTutorMainScreen = this;
             Visibility = Visibility.Visible;
             var splashStoryboard = (Storyboard)FindResource("intro");
             if (splashStoryboard != null)
@@ -771,11 +778,6 @@ namespace MyMusicTutor
                 BeginStoryboard(splashStoryboard);
             }
             Cursor = Cursors.AppStarting;
-            // The child quiz controls get their back-reference before settings are read, since
-            // reading settings can fire handlers that call into them.
-            NoteRecognition.MusicTutorMainScreen = this;
-            KeyRecognition.MusicTutorMainScreen = this;
-            ReadingAndPlaying.MusicTutorMainScreen = this;
             DefineKeySignatures();
             ReadConfigFileSettings();
             // Subscribed here rather than in the constructor, so the timer has no handler until
@@ -1090,10 +1092,11 @@ namespace MyMusicTutor
             HideOrShowQuizChoices(Visibility.Hidden);
             HideOrShowClefChoices(Visibility.Hidden);
             // Only timed quizzes start the timer; the start label shows whole minutes, so 3 shows
-            // as "3:00". The value is truncated, so a slider at 3.6 gives 3 minutes.
+            // as "3:00". The value is rounded as the length label shows it, so a slider at 3.6
+            // gives 4 minutes.
             if (checkedimagebuttonMinutes.Checked)
             {
-                _minutesRemaining = (int)sliderNumKeysOrMinutes.Value;
+                _minutesRemaining = SelectedQuizLength;
                 _secondsRemaining = 0;
                 labelNumRemaining.Content = string.Format(CultureInfo.CurrentCulture, "{0}:{1}", _minutesRemaining, _secondsRemaining.ToString("00", CultureInfo.CurrentCulture));
                 _quizTimer.Start();
