@@ -106,7 +106,7 @@ namespace MyMusicTutor
 
         private void DecrementKeysRemaining()
         {
-            // Only the Normal quiz counts down. The other type's large starting count is left
+            // Only the Numbered quiz counts down. The other type's large starting count is left
             // alone.
             if (MusicTutorMainScreen.SelectedQuizType == QuizType.Numbered)
             {
@@ -1427,8 +1427,9 @@ namespace MyMusicTutor
             }
 
             // A highlighted black key's path is off the piano, and a Key built from it then would
-            // not find its place, so the prompted key is unhighlighted before the reload.
-            if (MusicTutorMainScreen.Quizzing && _currentHighlightedKey != null)
+            // not find its place, so the prompted key is unhighlighted before the reload, even when
+            // a switch of screens has stopped the quiz and left it highlighted.
+            if (_currentHighlightedKey != null)
             {
                 _currentHighlightedKey.Unhighlight();
             }
@@ -1441,6 +1442,13 @@ namespace MyMusicTutor
             if (_keysInSignatureDisplayed)
             {
                 HighlightAllKeysInKeySignature();
+            }
+
+            // Quizzing is shared by the three screens, so the prompt is redrawn only for this
+            // screen's own quiz.
+            if (MusicTutorMainScreen.SelectedRecognitionType != RecognitionType.KeyRecognition)
+            {
+                return;
             }
 
             // do the following to make Noteys show the next key from the new list of keys even if the key did not change
