@@ -6,6 +6,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Globalization;
+using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
@@ -852,6 +853,13 @@ namespace MyMusicTutor
 
             if (MusicTutorMainScreen.ShowBassNotes)
                 LoadBassNotes();
+
+            // While the signature's keys are shown, exactly those of the notes now loaded stay lit.
+            if (_keysInSignatureDisplayed)
+                {
+                UnhighlightAllKeys();
+                HighlightAllKeysInKeySignature();
+                }
             }
 
         private void LoadBassNotes()
@@ -1958,8 +1966,11 @@ namespace MyMusicTutor
             VisualTreeHelper.HitTest(this, null, MyHitTestResult, parameters);
 
             Key tempHighlightedKey = _currentHighlightedKey;
-            // Let go of the previous key, so that no key under the pointer means no current key.
-            _currentHighlightedKey = null;
+            // Let go of the previous key only once the pointer has left the piano. A highlighted
+            // black key's named top path is off the piano, so a move over its highlight finds no
+            // named part, and the key stays current.
+            if (!_hitResultsList.Cast<DependencyObject>().Any(PianoCanvas.IsAncestorOf))
+                _currentHighlightedKey = null;
             // WPF reports hits from the topmost element down, and the loop stops at the first
             // match. A black key drawn over a white key therefore wins.
             foreach ( object o in _hitResultsList )
@@ -1991,8 +2002,8 @@ namespace MyMusicTutor
                         }
                     }
                 }
-            // The previous key is cleared only when the pointer has moved to a different key or to
-            // no key. Staying on one key re-highlights it on every move.
+            // The previous key is cleared only when the pointer has moved to a different key or off
+            // the piano. Staying on one key's named parts re-highlights it on every move.
             if (tempHighlightedKey != null && tempHighlightedKey != _currentHighlightedKey)
                 tempHighlightedKey.Unhighlight();
             }
