@@ -1772,15 +1772,23 @@ namespace MyMusicTutor
 
         private void MainScreen_QuizStopped(object sender, EventArgs e)
         {
+            // A switch of screens stops this quiz with the new screen already selected, so the
+            // answer labels are hidden and the prompted key let go before the recognition-type
+            // check, whatever screen is active. A key from an earlier quiz (index -1) is left
+            // alone, as the signature display may have lit it.
+            HideKeySelectionLabels();
+            if (_currentHighlightedKeyIndex != -1)
+            {
+                UnhighlightKey();
+            }
+
             if (MusicTutorMainScreen == null || MusicTutorMainScreen.SelectedRecognitionType != RecognitionType.KeyRecognition)
             {
                 return;
             }
 
-            UnhighlightKey();
             MusicTutorMainScreen.Quizzing = false;
             UpdateNoteysMessage();
-            HideKeySelectionLabels();
             HideKeysRemainingLabels();
             MusicTutorMainScreen.HideOrShowClefChoices(Visibility.Hidden);
             MusicTutorMainScreen.RefreshPieChart(_numCorrect, _numIncorrect);
