@@ -1427,8 +1427,8 @@ namespace MyMusicTutor
             }
 
             // A highlighted black key's path is off the piano, and a Key built from it then would
-            // not find its place, so the prompted key is unhighlighted before the reload, even when
-            // a switch of screens has stopped the quiz and left it highlighted.
+            // not find its place, so the prompted key is unhighlighted before the reload. Its index
+            // is kept, unlike in UnhighlightKey, as the branches below light it again or replace it.
             if (_currentHighlightedKey != null)
             {
                 _currentHighlightedKey.Unhighlight();
