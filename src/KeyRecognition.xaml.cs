@@ -1359,14 +1359,23 @@ namespace MyMusicTutor
             if (MusicTutorMainScreen != null)
             {
                 // These events are raised by the main screen, and every handler below checks the
-                // recognition type before acting.
+                // recognition type before acting. Loaded can fire more than once, so each handler
+                // is removed before it is added, and runs once per event.
+                MusicTutorMainScreen.KeySignatureChanged -= MainScreen_KeySignatureChanged;
                 MusicTutorMainScreen.KeySignatureChanged += MainScreen_KeySignatureChanged;
+                MusicTutorMainScreen.NextHelpButtonClicked -= MainScreen_NextHelpButtonClicked;
                 MusicTutorMainScreen.NextHelpButtonClicked += MainScreen_NextHelpButtonClicked;
+                MusicTutorMainScreen.PreviousHelpButtonClicked -= MainScreen_PreviousHelpButtonClicked;
                 MusicTutorMainScreen.PreviousHelpButtonClicked += MainScreen_PreviousHelpButtonClicked;
+                MusicTutorMainScreen.PrinterButtonClicked -= MainScreen_PrinterButtonClicked;
                 MusicTutorMainScreen.PrinterButtonClicked += MainScreen_PrinterButtonClicked;
+                MusicTutorMainScreen.QuizStarted -= MainScreen_QuizStarted;
                 MusicTutorMainScreen.QuizStarted += MainScreen_QuizStarted;
+                MusicTutorMainScreen.QuizStopped -= MainScreen_QuizStopped;
                 MusicTutorMainScreen.QuizStopped += MainScreen_QuizStopped;
+                MusicTutorMainScreen.TutoringStarted -= MainScreen_TutoringStarted;
                 MusicTutorMainScreen.TutoringStarted += MainScreen_TutoringStarted;
+                MusicTutorMainScreen.TutoringStopped -= MainScreen_TutoringStopped;
                 MusicTutorMainScreen.TutoringStopped += MainScreen_TutoringStopped;
 
                 // The signature's keys are loaded as soon as the control is loaded, so the quiz
@@ -1376,7 +1385,8 @@ namespace MyMusicTutor
 
             LoadAllKeys();
 
-            // attach: handler to this event
+            // attach: handler to this event, once however often Loaded fires
+            Key.HighlightFinished -= KeyHighlightFinished;
             Key.HighlightFinished += KeyHighlightFinished;
         }
 

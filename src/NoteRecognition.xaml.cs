@@ -983,15 +983,27 @@ namespace MyMusicTutor
 		private void UserControl_Loaded(object sender, RoutedEventArgs e)
 		{
 			if (MusicTutorMainScreen != null) {
+				// Loaded can fire more than once, so each handler here and below is removed
+				// before it is added, and runs once per event.
+				MusicTutorMainScreen.KeySignatureChanged -= MainScreen_KeySignatureChanged;
 				MusicTutorMainScreen.KeySignatureChanged += MainScreen_KeySignatureChanged;
+				MusicTutorMainScreen.NextHelpButtonClicked -= MainScreen_NextHelpButtonClicked;
 				MusicTutorMainScreen.NextHelpButtonClicked += MainScreen_NextHelpButtonClicked;
+				MusicTutorMainScreen.PreviousHelpButtonClicked -= MainScreen_PreviousHelpButtonClicked;
 				MusicTutorMainScreen.PreviousHelpButtonClicked += MainScreen_PreviousHelpButtonClicked;
+				MusicTutorMainScreen.PrinterButtonClicked -= MainScreen_PrinterButtonClicked;
 				MusicTutorMainScreen.PrinterButtonClicked += MainScreen_PrinterButtonClicked;
+				MusicTutorMainScreen.QuizStarted -= MainScreen_QuizStarted;
 				MusicTutorMainScreen.QuizStarted += MainScreen_QuizStarted;
+				MusicTutorMainScreen.QuizStopped -= MainScreen_QuizStopped;
 				MusicTutorMainScreen.QuizStopped += MainScreen_QuizStopped;
+				MusicTutorMainScreen.ShowBassNotesClicked -= MainScreen_ShowBassNotesClicked;
 				MusicTutorMainScreen.ShowBassNotesClicked += MainScreen_ShowBassNotesClicked;
+				MusicTutorMainScreen.ShowTrebleNotesClicked -= MainScreen_ShowTrebleNotesClicked;
 				MusicTutorMainScreen.ShowTrebleNotesClicked += MainScreen_ShowTrebleNotesClicked;
+				MusicTutorMainScreen.TutoringStarted -= MainScreen_TutoringStarted;
 				MusicTutorMainScreen.TutoringStarted += MainScreen_TutoringStarted;
+				MusicTutorMainScreen.TutoringStopped -= MainScreen_TutoringStopped;
 				MusicTutorMainScreen.TutoringStopped += MainScreen_TutoringStopped;
 			}
 			// This is called directly so that _keySig and the key symbols are set before the first
@@ -1003,6 +1015,7 @@ namespace MyMusicTutor
 			LoadNotes();
 			// HighlightFinished is a static event on Note, so it can fire for notes shown by other
 			// screens. ClsNoteHighlightFinished checks the recognition type to ignore those.
+			Note.HighlightFinished -= ClsNoteHighlightFinished;
 			Note.HighlightFinished += ClsNoteHighlightFinished;
 		}
 

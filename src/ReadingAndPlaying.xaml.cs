@@ -1468,15 +1468,27 @@ namespace MyMusicTutor
             {
             if (MusicTutorMainScreen != null)
                 {
+                // Loaded can fire more than once, so each handler here and below is removed
+                // before it is added, and runs once per event.
+                MusicTutorMainScreen.KeySignatureChanged -= MainScreen_KeySignatureChanged;
                 MusicTutorMainScreen.KeySignatureChanged += MainScreen_KeySignatureChanged;
+                MusicTutorMainScreen.NextHelpButtonClicked -= MainScreen_NextHelpButtonClicked;
                 MusicTutorMainScreen.NextHelpButtonClicked += MainScreen_NextHelpButtonClicked;
+                MusicTutorMainScreen.PreviousHelpButtonClicked -= MainScreen_PreviousHelpButtonClicked;
                 MusicTutorMainScreen.PreviousHelpButtonClicked += MainScreen_PreviousHelpButtonClicked;
+                MusicTutorMainScreen.PrinterButtonClicked -= MainScreen_PrinterButtonClicked;
                 MusicTutorMainScreen.PrinterButtonClicked += MainScreen_PrinterButtonClicked;
+                MusicTutorMainScreen.QuizStarted -= MainScreen_QuizStarted;
                 MusicTutorMainScreen.QuizStarted += MainScreen_QuizStarted;
+                MusicTutorMainScreen.QuizStopped -= MainScreen_QuizStopped;
                 MusicTutorMainScreen.QuizStopped += MainScreen_QuizStopped;
+                MusicTutorMainScreen.ShowBassNotesClicked -= MainScreen_ShowBassNotesClicked;
                 MusicTutorMainScreen.ShowBassNotesClicked += MainScreen_ShowBassNotesClicked;
+                MusicTutorMainScreen.ShowTrebleNotesClicked -= MainScreen_ShowTrebleNotesClicked;
                 MusicTutorMainScreen.ShowTrebleNotesClicked += MainScreen_ShowTrebleNotesClicked;
+                MusicTutorMainScreen.TutoringStarted -= MainScreen_TutoringStarted;
                 MusicTutorMainScreen.TutoringStarted += MainScreen_TutoringStarted;
+                MusicTutorMainScreen.TutoringStopped -= MainScreen_TutoringStopped;
                 MusicTutorMainScreen.TutoringStopped += MainScreen_TutoringStopped;
                 LoadKeySignatureKeys(MusicTutorMainScreen.SelectedKeySignature);
                 }
@@ -1491,6 +1503,7 @@ namespace MyMusicTutor
             // Note.HighlightFinished is a static event, so this handler hears highlight endings
             // from every Note. The recognition-type check in the handler keeps it from acting when
             // this screen's quiz is not the selected one.
+            Note.HighlightFinished -= ClsNoteHighlightFinished;
             Note.HighlightFinished += ClsNoteHighlightFinished;
             }
 
