@@ -462,18 +462,18 @@ namespace MyMusicTutor
 
 			// A fresh Note is built from the template, so SetNotePosition and IsNatural change
 			// this instance and leave the shared entries in _notes untouched. The note is later
-			// found again through the control's Tag.
-			using (var dispNote = new Note(note.MusicNoteControlName, note.NoteName, note.CorrespondingPianoKeyName, note.IsTrebleNote, note.XPosition, note.YPosition)) {
-				// Children.Add returns the canvas index. These indexes stay valid only until
-				// ClearNotes removes the note controls.
-				_selectedNoteIndexes.Add(canvasControl.Children.Add(dispNote.MusicNoteControl));
-				SetNotePosition(dispNote, iNumNote);
-				dispNote.MusicNoteControl.Tag = dispNote;
-				// The template is passed here. It has the same YPosition and direction as the
-				// copy, which is all the ledger-line lookup reads.
-				ShowUpperOrLowerShortLines(note, iNumNote);
-				DisplayNaturalSymbol(dispNote, iNumNote);
-			}
+			// found again through the control's Tag and highlighted, so it is not disposed here:
+			// a disposed note's timer could not time its red highlight.
+			var dispNote = new Note(note.MusicNoteControlName, note.NoteName, note.CorrespondingPianoKeyName, note.IsTrebleNote, note.XPosition, note.YPosition);
+			// Children.Add returns the canvas index. These indexes stay valid only until
+			// ClearNotes removes the note controls.
+			_selectedNoteIndexes.Add(canvasControl.Children.Add(dispNote.MusicNoteControl));
+			SetNotePosition(dispNote, iNumNote);
+			dispNote.MusicNoteControl.Tag = dispNote;
+			// The template is passed here. It has the same YPosition and direction as the
+			// copy, which is all the ledger-line lookup reads.
+			ShowUpperOrLowerShortLines(note, iNumNote);
+			DisplayNaturalSymbol(dispNote, iNumNote);
 		}
 
 		private void DisplayNotes()

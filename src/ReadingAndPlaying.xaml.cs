@@ -653,23 +653,22 @@ namespace MyMusicTutor
                 return;
 
             // Each column needs its own control, so the template note is copied. The templates in
-            // _notes are shared across columns and sheets.
-            using (Note newNote = new Note(note.MusicNoteControlName, note.NoteName, note.CorrespondingPianoKeyName, note.IsTrebleNote, note.XPosition, note.YPosition))
-                {
-                // Stores the index returned by Children.Add so HighlightNote can find the control
-                // again. The index stays valid only while nothing earlier in the canvas is
-                // removed. ClearNotes removes only note controls, and those always come after the
-                // XAML children.
-                _selectedNoteIndexes.Add(canvasMusicSheet.Children.Add(newNote.MusicNoteControl));
-                SetNotePosition(newNote, iNumNote);
-                // The Tag carries the Note back to HighlightNote, which casts it without a check.
-                newNote.MusicNoteControl.Tag = newNote;
+            // _notes are shared across columns and sheets. The copy is highlighted later, so it is
+            // not disposed here: a disposed note's timer could not time its red highlight.
+            Note newNote = new Note(note.MusicNoteControlName, note.NoteName, note.CorrespondingPianoKeyName, note.IsTrebleNote, note.XPosition, note.YPosition);
+            // Stores the index returned by Children.Add so HighlightNote can find the control
+            // again. The index stays valid only while nothing earlier in the canvas is
+            // removed. ClearNotes removes only note controls, and those always come after the
+            // XAML children.
+            _selectedNoteIndexes.Add(canvasMusicSheet.Children.Add(newNote.MusicNoteControl));
+            SetNotePosition(newNote, iNumNote);
+            // The Tag carries the Note back to HighlightNote, which casts it without a check.
+            newNote.MusicNoteControl.Tag = newNote;
 
-                // Only YPosition and PointsDownward are read there.
-                ShowUpperOrLowerShortLines(note, iNumNote);
+            // Only YPosition and PointsDownward are read there.
+            ShowUpperOrLowerShortLines(note, iNumNote);
 
-                DisplayNaturalSymbol(newNote, iNumNote);
-                }
+            DisplayNaturalSymbol(newNote, iNumNote);
             }
 
         private void DisplayNotes()
