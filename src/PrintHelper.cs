@@ -58,6 +58,7 @@ namespace MyMusicTutor
       }
     }
 
-    private static readonly System.Printing.PageMediaSize A4PaperSize = new System.Printing.PageMediaSize(816, 1248);
+    // A4 is 210 by 297 mm, given here in 1/96 inch.
+    private static readonly System.Printing.PageMediaSize A4PaperSize = new System.Printing.PageMediaSize(System.Printing.PageMediaSizeName.ISOA4, 793.7, 1122.5);
   }
 }
