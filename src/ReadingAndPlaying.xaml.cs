@@ -1978,10 +1978,10 @@ namespace MyMusicTutor
             VisualTreeHelper.HitTest(this, null, MyHitTestResult, parameters);
 
             Key tempHighlightedKey = _currentHighlightedKey;
-            // Let go of the previous key only once the pointer has left the piano. A highlighted
-            // black key's named top path is off the piano, so a move over its highlight finds no
-            // named part, and the key stays current.
-            if (!_hitResultsList.Cast<DependencyObject>().Any(PianoCanvas.IsAncestorOf))
+            // Let go of the previous key unless the pointer is still over its top path's shape. A
+            // highlighted black key's named top path is off the piano, and its unnamed highlight,
+            // which shares that shape, keeps it current. Any other place lets it go.
+            if (tempHighlightedKey == null || !_hitResultsList.OfType<Path>().Any(p => p.Data == tempHighlightedKey.PathTop.Data))
                 _currentHighlightedKey = null;
             // WPF reports hits from the topmost element down, and the loop stops at the first
             // match. A black key drawn over a white key therefore wins.
@@ -2015,7 +2015,7 @@ namespace MyMusicTutor
                     }
                 }
             // The previous key is cleared only when the pointer has moved to a different key or off
-            // the piano. Staying on one key's named parts re-highlights it on every move.
+            // this one. Staying on one key's named parts re-highlights it on every move.
             if (tempHighlightedKey != null && tempHighlightedKey != _currentHighlightedKey)
                 tempHighlightedKey.Unhighlight();
             }
