@@ -1394,8 +1394,8 @@ namespace MyMusicTutor
         {
             // HighlightFinished is a static event on Key, so every finished key highlight reaches
             // this handler. The recognition-type check stops other screens' highlights from
-            // advancing this quiz.
-            if (MusicTutorMainScreen == null || MusicTutorMainScreen.SelectedRecognitionType != RecognitionType.KeyRecognition)
+            // advancing this quiz, and the Quizzing check a red highlight that ends after a stop.
+            if (MusicTutorMainScreen == null || MusicTutorMainScreen.SelectedRecognitionType != RecognitionType.KeyRecognition || !MusicTutorMainScreen.Quizzing)
             {
                 return;
             }

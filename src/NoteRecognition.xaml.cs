@@ -1021,7 +1021,8 @@ namespace MyMusicTutor
 
 		private void ClsNoteHighlightFinished(object sender, EventArgs e)
 		{
-			if (MusicTutorMainScreen == null || MusicTutorMainScreen.SelectedRecognitionType != RecognitionType.NoteRecognition) {
+			// A red highlight that ends after the quiz has stopped advances nothing.
+			if (MusicTutorMainScreen == null || MusicTutorMainScreen.SelectedRecognitionType != RecognitionType.NoteRecognition || !MusicTutorMainScreen.Quizzing) {
 				return;
 			}
 

@@ -1510,7 +1510,8 @@ namespace MyMusicTutor
         // nothing gets checked at the end of this method, because the note will still be highlighted, and needs feedback
         private void ClsNoteHighlightFinished(object sender, EventArgs e)
             {
-            if (MusicTutorMainScreen == null || MusicTutorMainScreen.SelectedRecognitionType != RecognitionType.ReadingAndPlaying)
+            // A red highlight that ends after the quiz has stopped advances nothing.
+            if (MusicTutorMainScreen == null || MusicTutorMainScreen.SelectedRecognitionType != RecognitionType.ReadingAndPlaying || !MusicTutorMainScreen.Quizzing)
                 {
                 return;
                 }
