@@ -1741,7 +1741,7 @@ namespace MyMusicTutor
             resultsParagraph.Inlines.Add(run);
             section.Blocks.Add(resultsParagraph);
 
-            FlowDocument flowDocument = new FlowDocument(section) { FontFamily = new FontFamily("Segeo"), FontSize = 16, PagePadding = new Thickness(100) };
+            FlowDocument flowDocument = new FlowDocument(section) { FontFamily = new FontFamily("Segoe UI"), FontSize = 16, PagePadding = new Thickness(100) };
 
             PrintHelper.PrintPreview(MusicTutorMainScreen, flowDocument);
 

@@ -1286,7 +1286,7 @@ namespace MyMusicTutor
 
 			// now put some document printing stuff in place
 			var doc = new FlowDocument(section) {
-				FontFamily = new FontFamily("Segeo"),
+				FontFamily = new FontFamily("Segoe UI"),
 				FontSize = 16,
 				PagePadding = new Thickness(100)
 			};

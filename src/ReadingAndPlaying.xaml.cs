@@ -1790,7 +1790,7 @@ namespace MyMusicTutor
 
             FlowDocument flowDocument = new FlowDocument(documentSection)
                                         {
-                                            FontFamily = new FontFamily("Segeo"),
+                                            FontFamily = new FontFamily("Segoe UI"),
                                             FontSize = 16,
                                             PagePadding = new Thickness(100)
                                         };
