@@ -14,7 +14,7 @@ namespace MyMusicTutor {
     public class Key : DispatcherObject, IDisposable {
         #region Events
         /// <summary>
-        /// Is raised when a key has finished its highligiht timer.
+        /// Is raised when a key has finished its highlight timer.
         /// </summary>
         public static event EventHandler HighlightFinished;
         #endregion
@@ -66,7 +66,7 @@ namespace MyMusicTutor {
         /// <summary>
         /// The highlight brush for the key.
         /// </summary>
-        private SolidColorBrush _highlightBrush = new SolidColorBrush(System.Windows.Media.Colors.DarkBlue);
+        private SolidColorBrush _highlightBrush = new SolidColorBrush(Colors.DarkBlue);
 
         /// <summary>
         /// The brush in case the key is a black key, it is more of a gradient brush.
@@ -86,7 +86,7 @@ namespace MyMusicTutor {
         /// <summary>
         /// The highlight reflection brush for the key.
         /// </summary>
-        private SolidColorBrush _highlightReflectionBrush = new SolidColorBrush(System.Windows.Media.Colors.DarkBlue);
+        private SolidColorBrush _highlightReflectionBrush = new SolidColorBrush(Colors.DarkBlue);
 
         /// <summary>
         /// The brush in case the key is a black key, it is more of a gradient brush.
@@ -132,7 +132,7 @@ namespace MyMusicTutor {
 
             // Must run after the fields above are set, since it reads the canvas, PathTop,
             // PathBottom and the reflection path. A null top or reflection path throws here.
-            InitializeHighlighPaths();
+            InitializeHighlightPaths();
             _displayTimer.Elapsed += DisplayTimer_Elapsed;
         }
 
@@ -143,7 +143,7 @@ namespace MyMusicTutor {
             _displayTimer.Stop();
             // The timer runs on another thread, so the event is raised through the dispatcher.
             if (Dispatcher != null) {
-                Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Send,
+                Dispatcher.BeginInvoke(DispatcherPriority.Send,
                                        new System.Threading.ThreadStart(delegate() {
                                             // This static event is shared by all keys and is
                                             // separate from Note.HighlightFinished, so handlers
@@ -158,7 +158,7 @@ namespace MyMusicTutor {
         /// The magic that initializes the highlight paths' Data properties from
         /// the current path; the most efficient way of doing it for performance reasons.
         /// </summary>
-        private void InitializeHighlighPaths() {
+        private void InitializeHighlightPaths() {
             // The index is taken once. The swap in Highlight and Unhighlight relies on the
             // children before it keeping their places afterwards.
             _topPathIndex = _piano.Children.IndexOf(PathTop);
@@ -191,10 +191,10 @@ namespace MyMusicTutor {
                 _highlightLinearGradientBrush.StartPoint = new Point(0, 0);
                 _highlightLinearGradientBrush.EndPoint = new Point(1, 1);
                 _highlightLinearGradientBrush.GradientStops.Add(new GradientStop(highlightColor, 0));
-                _highlightLinearGradientBrush.GradientStops.Add(new GradientStop(System.Windows.Media.Colors.Black, .9));
+                _highlightLinearGradientBrush.GradientStops.Add(new GradientStop(Colors.Black, .9));
                 _highlightReflectionLinearGradientBrush.StartPoint = new Point(0, 0);
                 _highlightReflectionLinearGradientBrush.EndPoint = new Point(1, 1);
-                _highlightReflectionLinearGradientBrush.GradientStops.Add(new GradientStop(System.Windows.Media.Colors.Black, 0));
+                _highlightReflectionLinearGradientBrush.GradientStops.Add(new GradientStop(Colors.Black, 0));
                 _highlightReflectionLinearGradientBrush.GradientStops.Add(new GradientStop(highlightColor, .9));
 
                 _highlightReflectionLinearGradientBrush.Opacity = .2;

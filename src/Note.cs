@@ -12,7 +12,7 @@ namespace MyMusicTutor {
     /// </summary>
     public class Note : DispatcherObject, IDisposable {
         /// <summary>
-        /// Is raised when a note has finished its highligiht timer.
+        /// Is raised when a note has finished its highlight timer.
         /// </summary>
         public static event EventHandler HighlightFinished;
         #region Properties
@@ -182,7 +182,7 @@ namespace MyMusicTutor {
             else { _musicNoteControl = new MusicNoteDown(); }
             // A render transform is applied after layout, so the note draws at half size but still
             // takes its full layout size.
-            _musicNoteControl.RenderTransform = new System.Windows.Media.ScaleTransform(.5, .5);
+            _musicNoteControl.RenderTransform = new ScaleTransform(.5, .5);
             _musicNoteControlName = musicNoteControlName;
             _noteName = noteName;
             _isTrebleNote = isTrebleNote;
@@ -223,12 +223,11 @@ namespace MyMusicTutor {
             if (keySignature == null) { return ""; }
 
             string returnKeyName = _correspondingPianoKeyName;
-            string prunedKeyName = _noteName;
 
             // Only the letter name is matched against the key signature, and a note marked natural
             // keeps its plain key. Example: in a sharp key listing "F", NoteName "F" with key "F4"
             // becomes "Gb_4".
-            if (keySignature.SharpOrFlatKeys.Contains(prunedKeyName) && IsNatural == false) {
+            if (keySignature.SharpOrFlatKeys.Contains(_noteName) && IsNatural == false) {
                 // _allKeys runs in semitone order and names every black key as a flat, so one step
                 // up gives the sharp and one step down gives the flat. The key name must be in the
                 // list, and the step must stay inside it: "Bb_0" cannot step down, nor "Eb_5" up.
@@ -291,14 +290,14 @@ namespace MyMusicTutor {
             _highlightLinearGradientBrush.EndPoint = new Point(1, 1);
 
             if (_musicNoteControl.GetType() == typeof(MusicNoteUp)) {
-                _highlightLinearGradientBrush.GradientStops.Add(new GradientStop(System.Windows.Media.Colors.White, 0));
+                _highlightLinearGradientBrush.GradientStops.Add(new GradientStop(Colors.White, 0));
                 _highlightLinearGradientBrush.GradientStops.Add(new GradientStop(highlightColor, 0.9));
                 
             }
             else {
                 // Stops are placed by offset, not by the order they are added. Here the color sits
                 // at the top-left and fades to white, the reverse of an up note.
-                _highlightLinearGradientBrush.GradientStops.Add(new GradientStop(System.Windows.Media.Colors.White, .9));
+                _highlightLinearGradientBrush.GradientStops.Add(new GradientStop(Colors.White, .9));
                 _highlightLinearGradientBrush.GradientStops.Add(new GradientStop(highlightColor, 0));
             }
 
