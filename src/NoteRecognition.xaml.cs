@@ -1014,12 +1014,12 @@ namespace MyMusicTutor
 			// MusicTutorMainScreen is not yet assigned while the control is being constructed.
 			LoadNotes();
 			// HighlightFinished is a static event on Note, so it can fire for notes shown by other
-			// screens. ClsNoteHighlightFinished checks the recognition type to ignore those.
-			Note.HighlightFinished -= ClsNoteHighlightFinished;
-			Note.HighlightFinished += ClsNoteHighlightFinished;
+			// screens. NoteHighlightFinished checks the recognition type to ignore those.
+			Note.HighlightFinished -= NoteHighlightFinished;
+			Note.HighlightFinished += NoteHighlightFinished;
 		}
 
-		private void ClsNoteHighlightFinished(object sender, EventArgs e)
+		private void NoteHighlightFinished(object sender, EventArgs e)
 		{
 			// A red highlight that ends after the quiz has stopped advances nothing.
 			if (MusicTutorMainScreen == null || MusicTutorMainScreen.SelectedRecognitionType != RecognitionType.NoteRecognition || !MusicTutorMainScreen.Quizzing) {

@@ -1502,13 +1502,13 @@ namespace MyMusicTutor
             // Note.HighlightFinished is a static event, so this handler hears highlight endings
             // from every Note. The recognition-type check in the handler keeps it from acting when
             // this screen's quiz is not the selected one.
-            Note.HighlightFinished -= ClsNoteHighlightFinished;
-            Note.HighlightFinished += ClsNoteHighlightFinished;
+            Note.HighlightFinished -= NoteHighlightFinished;
+            Note.HighlightFinished += NoteHighlightFinished;
             }
 
         // when the noteAnimation is completed
         // nothing gets checked at the end of this method, because the note will still be highlighted, and needs feedback
-        private void ClsNoteHighlightFinished(object sender, EventArgs e)
+        private void NoteHighlightFinished(object sender, EventArgs e)
             {
             // A red highlight that ends after the quiz has stopped advances nothing.
             if (MusicTutorMainScreen == null || MusicTutorMainScreen.SelectedRecognitionType != RecognitionType.ReadingAndPlaying || !MusicTutorMainScreen.Quizzing)
