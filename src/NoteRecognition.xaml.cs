@@ -645,9 +645,9 @@ namespace MyMusicTutor
 				// Columns are 47 apart, starting at 275, and downward notes are shifted 1 further.
 				// For example, column 3 upward lands at 275 + 141 = 416, and column 3 downward at
 				// 417.
-				Canvas.SetLeft(note.MusicNoteControl, LowBassD + iNumNote * 47 + 1);
+				Canvas.SetLeft(note.MusicNoteControl, 275 + iNumNote * 47 + 1);
 			} else {
-				Canvas.SetLeft(note.MusicNoteControl, LowBassD + iNumNote * 47);
+				Canvas.SetLeft(note.MusicNoteControl, 275 + iNumNote * 47);
 			}
 			// XPosition is read back from the canvas so it holds the position actually applied.
 			note.XPosition = (int) Canvas.GetLeft(note.MusicNoteControl);

@@ -84,11 +84,11 @@ namespace MyMusicTutor
         private readonly Note _noteABass = new Note("ucMusicNoteDown", "A", "A2", false, 0, 227);
         private readonly Note _noteABassLow = new Note("ucMusicNoteUp", "A", "A1", false, 0, 235);
         private readonly Note _noteATreble = new Note("ucMusicNoteUp", "A", "A3", true, 0, 67);
-        private readonly Note _noteATrebleHigh = new Note("ucMusicNoteDown", "A", "A4", true, 0, 59);
+        private readonly Note _noteATrebleHigh = new Note("ucMusicNoteDown", "A", "A4", true, 0, HighTrebleAPos);
         private readonly Note _noteBBass = new Note("ucMusicNoteDown", "B", "B2", false, 0, 217);
         private readonly Note _noteBBassLow = new Note("ucMusicNoteUp", "B", "B1", false, 0, 225);
         private readonly Note _noteBTreble = new Note("ucMusicNoteUp", "B", "B3", true, 0, 57);
-        private readonly Note _noteBTrebleHigh = new Note("ucMusicNoteDown", "B", "B4", true, 0, 49);
+        private readonly Note _noteBTrebleHigh = new Note("ucMusicNoteDown", "B", "B4", true, 0, HighTrebleBPos);
         private readonly Note _noteCBass = new Note("ucMusicNoteUp", "C", "C2", false, 0, 215);
         private readonly Note _noteCBassLow = new Note("ucMusicNoteUp", "C", "C1", false, 0, LowBassC);
         private readonly Note _noteCTreble = new Note("ucMusicNoteDown", "C", "C4", true, 0, 109);
@@ -1345,9 +1345,7 @@ namespace MyMusicTutor
         /// </summary>
         private void ShowUpperOrLowerShortLines(Note note, int iNumNote)
             {
-            bool bTreble = note.YPosition == HighTrebleCPos;
-
-            if (bTreble)
+            if (note.YPosition == HighTrebleCPos)
                 {
                 _cTrebleLines[iNumNote].Visibility = Visibility.Visible;
                 _aTrebleLines[iNumNote].Visibility = Visibility.Visible;
