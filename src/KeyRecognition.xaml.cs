@@ -1627,7 +1627,7 @@ namespace MyMusicTutor
 
             // Keep this brush order, the order of the pieData entries and the legend rectangles
             // below in step: Correct is first and Incorrect second.
-            selector.SetBrushes(new Collection<System.Windows.Media.Brush>
+            selector.SetBrushes(new Collection<Brush>
                                     {
                                         Brushes.Blue,
                                         Brushes.SlateGray

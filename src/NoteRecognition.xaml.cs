@@ -1223,10 +1223,10 @@ namespace MyMusicTutor
 			results.Inlines.Add(new LineBreak());
 			results.Inlines.Add(new LineBreak());
 
-			var keysRun = new Run("Key Signature: " + _keySig.SignatureName) {
+			var keySignatureRun = new Run("Key Signature: " + _keySig.SignatureName) {
 				FontSize = 20
 			};
-			results.Inlines.Add(keysRun);
+			results.Inlines.Add(keySignatureRun);
 
 			results.Inlines.Add(new LineBreak());
 			// The singular form is used only for exactly one note.
@@ -1238,17 +1238,17 @@ namespace MyMusicTutor
 			results.Inlines.Add(new LineBreak());
 			results.Inlines.Add(new LineBreak());
 
-			var rect1 = new Rectangle() {
+			var correctRectangle = new Rectangle() {
 				Width = 20,
 				Height = 20,
 				Fill = indexedColorSelector.Brushes[0]
 			};
-			results.Inlines.Add(rect1);
+			results.Inlines.Add(correctRectangle);
 			// "{0,3}" right-aligns the count in three characters so the two score lines line up.
-			var scoreRun = new Run("    Correct:    " + string.Format(CultureInfo.CurrentCulture, "{0,3}", _numCorrect)) {
+			var correctRun = new Run("    Correct:    " + string.Format(CultureInfo.CurrentCulture, "{0,3}", _numCorrect)) {
 				FontSize = 20
 			};
-			results.Inlines.Add(scoreRun);
+			results.Inlines.Add(correctRun);
 			double numCorrectPercent;
 			double numIncorrectPercent;
 			// The zero-total case is handled again here, so the legend never divides by zero.
@@ -1266,16 +1266,16 @@ namespace MyMusicTutor
 
 			results.Inlines.Add(new LineBreak());
 
-			var rect2 = new Rectangle() {
+			var incorrectRectangle = new Rectangle() {
 				Width = 20,
 				Height = 20,
 				Fill = indexedColorSelector.Brushes[1]
 			};
-			results.Inlines.Add(rect2);
-			var scoreRun2 = new Run("    Incorrect: " + string.Format(CultureInfo.CurrentCulture, "{0,3}", _numIncorrect)) {
+			results.Inlines.Add(incorrectRectangle);
+			var incorrectRun = new Run("    Incorrect: " + string.Format(CultureInfo.CurrentCulture, "{0,3}", _numIncorrect)) {
 				FontSize = 20
 			};
-			results.Inlines.Add(scoreRun2);
+			results.Inlines.Add(incorrectRun);
 			var wrongPercentRun = new Run("   " + numIncorrectPercent.ToString("P0", CultureInfo.CurrentCulture)) {
 				FontWeight = FontWeights.Bold,
 				FontSize = 24

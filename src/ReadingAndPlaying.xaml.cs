@@ -1661,11 +1661,11 @@ namespace MyMusicTutor
                 }
             else if (MusicTutorMainScreen.ShowTrebleNotes)
                 {
-                documentSection.Blocks.Add(new Paragraph((new Run("Treble Notes quizzed"))));
+                documentSection.Blocks.Add(new Paragraph(new Run("Treble Notes quizzed")));
                 }
             else
                 {
-                documentSection.Blocks.Add(new Paragraph((new Run("Bass Notes quizzed"))));
+                documentSection.Blocks.Add(new Paragraph(new Run("Bass Notes quizzed")));
                 }
 
             documentSection.Blocks.Add(new Paragraph(new LineBreak()));
@@ -1694,7 +1694,7 @@ namespace MyMusicTutor
             List<PieChartData> pieChartDataList = new List<PieChartData>();
             // With no answers, the double division would give NaN rather than throw, and NaN would
             // be printed. Fixed "0 %" labels are used instead.
-            if (_numCorrect + _numIncorrect == 0)  // to prevent dividng by zero
+            if (_numCorrect + _numIncorrect == 0)  // to prevent dividing by zero
                 {
                 pieChartDataList.Add(new PieChartData
                                      {
@@ -1733,31 +1733,31 @@ namespace MyMusicTutor
             
             documentSection.Blocks.Add(paragraphPieChart);
 
-            Paragraph paragraph3 = new Paragraph();
-            paragraph3.Inlines.Add(new LineBreak());
-            paragraph3.Inlines.Add(new LineBreak());
+            Paragraph resultsParagraph = new Paragraph();
+            resultsParagraph.Inlines.Add(new LineBreak());
+            resultsParagraph.Inlines.Add(new LineBreak());
 
-            Run run3 = new Run("Key Signature: " + _keySig.SignatureName) { FontSize = 20.0 };
-            paragraph3.Inlines.Add(run3);
-            paragraph3.Inlines.Add(new LineBreak());
+            Run keySignatureRun = new Run("Key Signature: " + _keySig.SignatureName) { FontSize = 20.0 };
+            resultsParagraph.Inlines.Add(keySignatureRun);
+            resultsParagraph.Inlines.Add(new LineBreak());
 
             // Uses the singular only for exactly one note; zero and larger totals use the plural,
             // as in "0 notes prompted:".
-            Run run10 = _numCorrect + _numIncorrect != 1
+            Run totalRun = _numCorrect + _numIncorrect != 1
                         ? new Run((_numCorrect + _numIncorrect) + " notes prompted:") { FontSize = 20.0 }
                         : new Run("1 note prompted:") { FontSize = 20.0 };
 
-            paragraph3.Inlines.Add(run10);
-            paragraph3.Inlines.Add(new LineBreak());
-            paragraph3.Inlines.Add(new LineBreak());
+            resultsParagraph.Inlines.Add(totalRun);
+            resultsParagraph.Inlines.Add(new LineBreak());
+            resultsParagraph.Inlines.Add(new LineBreak());
 
-            Rectangle rectangle1 = new Rectangle { Width = 20, Height = 20, Fill = colorSelector.Brushes[0] };
-            paragraph3.Inlines.Add(rectangle1);
+            Rectangle correctRectangle = new Rectangle { Width = 20, Height = 20, Fill = colorSelector.Brushes[0] };
+            resultsParagraph.Inlines.Add(correctRectangle);
 
             // "{0,3}" right-aligns the count in three characters, so 7 prints as "  7" and the two
             // rows line up up to 999.
-            Run run1 = new Run("    Correct:    " + String.Format(CultureInfo.CurrentCulture, "{0,3}", _numCorrect))  { FontSize = 20.0 };
-            paragraph3.Inlines.Add(run1);
+            Run correctRun = new Run("    Correct:    " + String.Format(CultureInfo.CurrentCulture, "{0,3}", _numCorrect))  { FontSize = 20.0 };
+            resultsParagraph.Inlines.Add(correctRun);
 
             double fCorrectPercent;
             double fIncorrectPercent;
@@ -1772,19 +1772,19 @@ namespace MyMusicTutor
                 fIncorrectPercent = (_numIncorrect/(_numCorrect + (double) _numIncorrect));
                 }
 
-            Run run2 = new Run("   " + fCorrectPercent.ToString("P0", CultureInfo.CurrentCulture)) { FontWeight = FontWeights.Bold, FontSize = 24.0};
-            paragraph3.Inlines.Add(run2);
-            paragraph3.Inlines.Add(new LineBreak());
+            Run correctPercentRun = new Run("   " + fCorrectPercent.ToString("P0", CultureInfo.CurrentCulture)) { FontWeight = FontWeights.Bold, FontSize = 24.0};
+            resultsParagraph.Inlines.Add(correctPercentRun);
+            resultsParagraph.Inlines.Add(new LineBreak());
 
-            Rectangle rectangle2 = new Rectangle { Width = 20, Height = 20, Fill = colorSelector.Brushes[1] };
-            paragraph3.Inlines.Add(rectangle2);
+            Rectangle incorrectRectangle = new Rectangle { Width = 20, Height = 20, Fill = colorSelector.Brushes[1] };
+            resultsParagraph.Inlines.Add(incorrectRectangle);
 
-            Run run4 = new Run("    Incorrect: " + String.Format(CultureInfo.CurrentCulture, "{0,3}", _numIncorrect)) { FontSize = 20.0 };
-            paragraph3.Inlines.Add(run4);
-            Run run5 = new Run("   " + fIncorrectPercent.ToString("P0", CultureInfo.CurrentCulture)) { FontWeight = FontWeights.Bold, FontSize = 24.0 };
-            paragraph3.Inlines.Add(run5);
+            Run incorrectRun = new Run("    Incorrect: " + String.Format(CultureInfo.CurrentCulture, "{0,3}", _numIncorrect)) { FontSize = 20.0 };
+            resultsParagraph.Inlines.Add(incorrectRun);
+            Run incorrectPercentRun = new Run("   " + fIncorrectPercent.ToString("P0", CultureInfo.CurrentCulture)) { FontWeight = FontWeights.Bold, FontSize = 24.0 };
+            resultsParagraph.Inlines.Add(incorrectPercentRun);
 
-            documentSection.Blocks.Add(paragraph3);
+            documentSection.Blocks.Add(resultsParagraph);
 
             FlowDocument flowDocument = new FlowDocument(documentSection)
                                         {
