@@ -450,10 +450,10 @@ namespace MyMusicTutor
         private void CheckNote()
             {
             string sPianoKeyName = _currentHighlightedNote.GetCorrespondingPianoKeyNameWithSharpOrFlat(_keySig);
-            string sNoteControlName = _currentHighlightedNote.GetNoteNameWithSymbol(_keySig);
+            string sNoteNameWithSymbol = _currentHighlightedNote.GetNoteNameWithSymbol(_keySig);
             // With no note name the click is ignored: no counter changes, no sound and no
             // highlight.
-            if (String.IsNullOrEmpty(sNoteControlName))
+            if (String.IsNullOrEmpty(sNoteNameWithSymbol))
                 {
                 return;
                 }
@@ -476,7 +476,7 @@ namespace MyMusicTutor
                  
                 _numIncorrect++;
                 MusicTutorMainScreen.PlayIncorrectSound();
-                MusicTutorMainScreen.MakeNoteySpeakIncorrectPhrase(sNoteControlName);
+                MusicTutorMainScreen.MakeNoteySpeakIncorrectPhrase(sNoteNameWithSymbol);
                 
                 // The expected name must be a key of _allKeys, or the indexer throws
                 // KeyNotFoundException. TurnKeyGreen also freezes hover highlighting until the
