@@ -22,7 +22,7 @@ using MPCWpfControlLibrary.PieChart.MyMusicTutor;
 using Timer = System.Timers.Timer;
 namespace MyMusicTutor
 {
-    public partial class MainScreen : System.ComponentModel.INotifyPropertyChanged, IDisposable
+    public partial class MainScreen : INotifyPropertyChanged, IDisposable
     {
         public event EventHandler KeySignatureChanged;
         public event EventHandler NextHelpButtonClicked;
@@ -1128,7 +1128,7 @@ namespace MyMusicTutor
         /// <summary>
         /// Settings are written on every close.
         /// </summary>
-        private void MainScreen_Closing(object sender, System.ComponentModel.CancelEventArgs e)
+        private void MainScreen_Closing(object sender, CancelEventArgs e)
         {
             SaveConfigFileSettings();
         }
@@ -1154,8 +1154,8 @@ namespace MyMusicTutor
             // The window is dimmed while the modal dialog is open. ShowDialog blocks, so the
             // opacity is restored only after it closes.
             Opacity = 0.3;
-            var aboutBox1 = new AboutBox(ScaleValue) { Owner = this };
-            aboutBox1.ShowDialog();
+            var aboutBox = new AboutBox(ScaleValue) { Owner = this };
+            aboutBox.ShowDialog();
             Opacity = 1;
         }
         private void MenuItemExitClick(object sender, RoutedEventArgs e)
@@ -1234,10 +1234,10 @@ namespace MyMusicTutor
             HideOrShowAllKeySignatureButtons(Visibility.Hidden);
             HideOrShowHelpNavigationButtons(Visibility.Visible);
             imagebuttonStartQuiz.Enabled = false;
-            var storyboard1 = (Storyboard)Notey.FindResource("StoryboardMakeNoteyRegularSize");
-            if (storyboard1 != null)
+            var regularSizeStoryboard = (Storyboard)Notey.FindResource("StoryboardMakeNoteyRegularSize");
+            if (regularSizeStoryboard != null)
             {
-                Notey.BeginStoryboard(storyboard1);
+                Notey.BeginStoryboard(regularSizeStoryboard);
             }
 
             var storyboard = (Storyboard)Notey.FindResource("StoryboardMoveNotey");

@@ -32,7 +32,7 @@ namespace MyMusicTutor
           FixedDocumentSequence xpsFixedDocument = null;
 
           using (XpsDocument xpsDocument = new XpsDocument(packagePrintPreview,
-                                                           System.IO.Packaging.CompressionOption.Maximum,
+                                                           CompressionOption.Maximum,
                                                            "memorystream://data.xps"))
           {
             XpsDocumentWriter xpsWriter = XpsDocument.CreateXpsDocumentWriter(xpsDocument);
@@ -59,6 +59,6 @@ namespace MyMusicTutor
     }
 
     // A4 is 210 by 297 mm, given here in 1/96 inch.
-    private static readonly System.Printing.PageMediaSize A4PaperSize = new System.Printing.PageMediaSize(System.Printing.PageMediaSizeName.ISOA4, 793.7, 1122.5);
+    private static readonly PageMediaSize A4PaperSize = new PageMediaSize(PageMediaSizeName.ISOA4, 793.7, 1122.5);
   }
 }
