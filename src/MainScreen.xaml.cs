@@ -567,28 +567,28 @@ namespace MyMusicTutor
         {
             try
             {
-                var c = ConfigurationManager.OpenExeConfiguration(ConfigurationUserLevel.None);
-                NotesOrderType = (OrderType)Convert.ToInt32(c.AppSettings.Settings["OrderType"].Value, CultureInfo.CurrentCulture);
-                PlayNoteSounds = Convert.ToBoolean(c.AppSettings.Settings["PlayNoteSounds"].Value, CultureInfo.CurrentCulture);
-                PlayQuizResultsSounds = Convert.ToBoolean(c.AppSettings.Settings["PlayQuizResultsSounds"].Value, CultureInfo.CurrentCulture);
+                var config = ConfigurationManager.OpenExeConfiguration(ConfigurationUserLevel.None);
+                NotesOrderType = (OrderType)Convert.ToInt32(config.AppSettings.Settings["OrderType"].Value, CultureInfo.CurrentCulture);
+                PlayNoteSounds = Convert.ToBoolean(config.AppSettings.Settings["PlayNoteSounds"].Value, CultureInfo.CurrentCulture);
+                PlayQuizResultsSounds = Convert.ToBoolean(config.AppSettings.Settings["PlayQuizResultsSounds"].Value, CultureInfo.CurrentCulture);
                 // Setting the key signature and the recognition type checks radio buttons. Their
                 // Checked handlers raise KeySignatureChanged or stop the quiz and switch views, so
                 // this runs only after the key signatures are defined and the child controls have
                 // their MusicTutorMainScreen.
-                SelectedKeySignature = c.AppSettings.Settings["KeySignature"].Value;
-                SelectedQuizLength = Convert.ToInt32(c.AppSettings.Settings["NumKeysOrMinutes"].Value, CultureInfo.CurrentCulture);
+                SelectedKeySignature = config.AppSettings.Settings["KeySignature"].Value;
+                SelectedQuizLength = Convert.ToInt32(config.AppSettings.Settings["NumKeysOrMinutes"].Value, CultureInfo.CurrentCulture);
                 // The quiz type must be set before SetSliderInterval, which reads it to pick the
                 // slider range.
-                SelectedQuizType = (QuizType)Convert.ToInt32(c.AppSettings.Settings["QuizType"].Value, CultureInfo.CurrentCulture);
+                SelectedQuizType = (QuizType)Convert.ToInt32(config.AppSettings.Settings["QuizType"].Value, CultureInfo.CurrentCulture);
                 SetSliderInterval();
                 // Called directly with null args to snap the loaded length and refresh the label
                 // and tooltips. The handler never reads its event args.
                 SliderNumKeysOrMinutesValueChanged(this, null);
-                SelectedRecognitionType = (RecognitionType)Convert.ToInt32(c.AppSettings.Settings["RecognitionType"].Value, CultureInfo.CurrentCulture);
+                SelectedRecognitionType = (RecognitionType)Convert.ToInt32(config.AppSettings.Settings["RecognitionType"].Value, CultureInfo.CurrentCulture);
                 // Bass is applied before treble. If both were saved as false, clearing bass forces
                 // treble on, then clearing treble forces bass back on, leaving bass only.
-                ShowBassNotes = Convert.ToBoolean(c.AppSettings.Settings["ShowBassNotes"].Value, CultureInfo.CurrentCulture);
-                ShowTrebleNotes = Convert.ToBoolean(c.AppSettings.Settings["ShowTrebleNotes"].Value, CultureInfo.CurrentCulture);
+                ShowBassNotes = Convert.ToBoolean(config.AppSettings.Settings["ShowBassNotes"].Value, CultureInfo.CurrentCulture);
+                ShowTrebleNotes = Convert.ToBoolean(config.AppSettings.Settings["ShowTrebleNotes"].Value, CultureInfo.CurrentCulture);
             }
             catch (Exception ex)
             {
@@ -603,26 +603,26 @@ namespace MyMusicTutor
         /// </summary>
         private void SaveConfigFileSettings()
         {
-            System.Configuration.Configuration c = ConfigurationManager.OpenExeConfiguration(ConfigurationUserLevel.None);
-            c.AppSettings.Settings.Remove("KeySignature");
-            c.AppSettings.Settings.Add("KeySignature", SelectedKeySignature);
-            c.AppSettings.Settings.Remove("OrderType");
-            c.AppSettings.Settings.Add("OrderType", ((int)NotesOrderType).ToString(CultureInfo.CurrentCulture));
-            c.AppSettings.Settings.Remove("PlayNoteSounds");
-            c.AppSettings.Settings.Add("PlayNoteSounds", PlayNoteSounds.ToString(CultureInfo.CurrentCulture));
-            c.AppSettings.Settings.Remove("PlayQuizResultsSounds");
-            c.AppSettings.Settings.Add("PlayQuizResultsSounds", PlayQuizResultsSounds.ToString(CultureInfo.CurrentCulture));
-            c.AppSettings.Settings.Remove("NumKeysOrMinutes");
-            c.AppSettings.Settings.Add("NumKeysOrMinutes", SelectedQuizLength.ToString(CultureInfo.CurrentCulture));
-            c.AppSettings.Settings.Remove("QuizType");
-            c.AppSettings.Settings.Add("QuizType", ((int)SelectedQuizType).ToString(CultureInfo.CurrentCulture));
-            c.AppSettings.Settings.Remove("RecognitionType");
-            c.AppSettings.Settings.Add("RecognitionType", ((int)SelectedRecognitionType).ToString(CultureInfo.CurrentCulture));
-            c.AppSettings.Settings.Remove("ShowBassNotes");
-            c.AppSettings.Settings.Add("ShowBassNotes", ShowBassNotes.ToString());
-            c.AppSettings.Settings.Remove("ShowTrebleNotes");
-            c.AppSettings.Settings.Add("ShowTrebleNotes", ShowTrebleNotes.ToString());
-            c.Save();
+            var config = ConfigurationManager.OpenExeConfiguration(ConfigurationUserLevel.None);
+            config.AppSettings.Settings.Remove("KeySignature");
+            config.AppSettings.Settings.Add("KeySignature", SelectedKeySignature);
+            config.AppSettings.Settings.Remove("OrderType");
+            config.AppSettings.Settings.Add("OrderType", ((int)NotesOrderType).ToString(CultureInfo.CurrentCulture));
+            config.AppSettings.Settings.Remove("PlayNoteSounds");
+            config.AppSettings.Settings.Add("PlayNoteSounds", PlayNoteSounds.ToString(CultureInfo.CurrentCulture));
+            config.AppSettings.Settings.Remove("PlayQuizResultsSounds");
+            config.AppSettings.Settings.Add("PlayQuizResultsSounds", PlayQuizResultsSounds.ToString(CultureInfo.CurrentCulture));
+            config.AppSettings.Settings.Remove("NumKeysOrMinutes");
+            config.AppSettings.Settings.Add("NumKeysOrMinutes", SelectedQuizLength.ToString(CultureInfo.CurrentCulture));
+            config.AppSettings.Settings.Remove("QuizType");
+            config.AppSettings.Settings.Add("QuizType", ((int)SelectedQuizType).ToString(CultureInfo.CurrentCulture));
+            config.AppSettings.Settings.Remove("RecognitionType");
+            config.AppSettings.Settings.Add("RecognitionType", ((int)SelectedRecognitionType).ToString(CultureInfo.CurrentCulture));
+            config.AppSettings.Settings.Remove("ShowBassNotes");
+            config.AppSettings.Settings.Add("ShowBassNotes", ShowBassNotes.ToString());
+            config.AppSettings.Settings.Remove("ShowTrebleNotes");
+            config.AppSettings.Settings.Add("ShowTrebleNotes", ShowTrebleNotes.ToString());
+            config.Save();
         }
         /// <summary>
         /// In numbered mode a null IsChecked on the key button leaves the caption unchanged.
