@@ -1585,17 +1585,13 @@ namespace MyMusicTutor
 
             DisplayKeySignatureSymbols();
 
-            // The keys shown for the old signature are let go whichever screen is selected, and
-            // those of the new one are shown when the display is on.
+            // While the signature's keys are shown, those of the old one are let go and those of
+            // the new one lit, whichever screen is selected.
             if (_keysInSignatureDisplayed)
+                {
                 UnhighlightAllKeys();
-            
-            LoadKeySignatureKeys(MusicTutorMainScreen.SelectedKeySignature);
-
-            DisplayKeySignatureSymbols();
-
-            if (_keysInSignatureDisplayed)
                 HighlightAllKeysInKeySignature();
+                }
             }
 
         private void MainScreen_NextHelpButtonClicked(object sender, EventArgs e)
